@@ -77,7 +77,7 @@ namespace Projekt_RNB_LanraLia
     class Program
     {
         /// <summary>
-        /// Builds the sample customers in memory only; nothing here writes them to the collection.
+        /// Builds the sample customers; Main writes them to the collection while it is empty.
         /// Two of them share the same street, house number and postal code.
         /// </summary>
         private static IEnumerable<Kupci> GetKupci()
@@ -255,6 +255,13 @@ namespace Projekt_RNB_LanraLia
             var Proi = database.GetCollection<Proizvodi>("Proizvodi");
             var radSna=database.GetCollection<RadnaSnaga>("RadnaSnaga");
 
+            if (Kupo.EstimatedDocumentCount() == 0)
+                Kupo.InsertMany(GetKupci());
+            if (Proi.EstimatedDocumentCount() == 0)
+                Proi.InsertMany(GetProizvodi());
+            if (radSna.EstimatedDocumentCount() == 0)
+                radSna.InsertMany(GetRadnaSnaga());
+
             //UPDATE
             var Update_Kupci = Builders<Kupci>.Update
                 .Set(x=>x.NazivFirme, "ĐIDO d.o.o")
@@ -286,29 +293,23 @@ namespace Projekt_RNB_LanraLia
             var Trazi_kupca = Kupo.Find(x => (x.NazivFirme == "Ostreum j.d.o.o")||(x.Mjesto== "Janjina")).ForEachAsync(x => Console.WriteLine("Pronašao sam:{0} {1} {2}"
             , x.NazivFirme, x.Oib, x.Mjesto));
 
-            // ForEachAsync returns a Task that is never awaited, so this pause is the only thing
-            // giving the query time to print before the next one starts; without it the three
-            // result sets can interleave or be cut off. If a query runs longer than one second,
-            // its output can still mix with later lines.
-            Thread.Sleep(1000);
+            Trazi_kupca.Wait();
 
             // The second condition adds nothing while Lubin is stored with Vrsta "Riba"; it
             // matters only if that product's kind is changed.
             var Trazi_Proizvode = Proi.Find(x => (x.Vrsta == "Riba") || (x.NazivProizvoda == "Lubin")).ForEachAsync(x => Console.WriteLine("Pronašao sam:{0} {1} {2}"
             , x.sifraProizvoda, x.NazivProizvoda, x.CijenaProizvoda));
 
-            Thread.Sleep(1000);
+            Trazi_Proizvode.Wait();
 
             var Trazi_Rad = radSna.Find(x => (x.Ime == "Ana") || (x.Zanimanje == "Ribarica")).ForEachAsync(x => Console.WriteLine("Pronašao sam:{0} {1} {2}"
             , x.Ime, x.Prezime, x.Zanimanje));
 
-            Thread.Sleep(1000);
+            Trazi_Rad.Wait();
 
             //READ ALL
             Console.Write("POPIS SVIH KUPACA:\n");
-            // These lists are built in memory and never read from the database, so they show the
-            // sample values as written in code, not the renamed documents.
-            var SveKupce = GetKupci();
+            var SveKupce = Kupo.Find(x => true).ToList();
             foreach (var kupci in SveKupce)
             {
                 Console.WriteLine("Naziv firme:{0}\nOib:{1}\nMjesto:{2}",
@@ -319,7 +320,7 @@ namespace Projekt_RNB_LanraLia
 
 
             Console.Write("\nPOPIS SVIH PROIZVODA:\n");
-            var SviProizvodi = GetProizvodi();
+            var SviProizvodi = Proi.Find(x => true).ToList();
             foreach (var proizvodi in SviProizvodi)
             {
                 Console.WriteLine("Sifra proizvoda:{0}\nNaziv proizvoda:{1}\nCijena:{2}",
@@ -329,7 +330,7 @@ namespace Projekt_RNB_LanraLia
             Thread.Sleep(1000);
 
             Console.Write("\nPOPIS RADNE SNAGE:\n");
-            var SviZaposlenici = GetRadnaSnaga();
+            var SviZaposlenici = radSna.Find(x => true).ToList();
             foreach (var radnici in SviZaposlenici)
             {
                 Console.WriteLine("Ime:{0}\nPrezime:{1}\nPlaća:{2}",
