@@ -49,11 +49,9 @@ namespace Mongod
                         if (opCode == 2004)
                         {
                             // OP_QUERY: collection name, skip and return count, then the command.
-                            string ns = CString(body);
+                            CString(body);
                             body.ReadInt64();
-                            var command = Dokument(body);
-                            command["$db"] = ns.Substring(0, ns.IndexOf('.'));
-                            Odgovori(writer, requestId, 1, Izvrsi(command, null));
+                            Odgovori(writer, requestId, 1, Izvrsi(Dokument(body), null));
                             continue;
                         }
                         // OP_MSG: a kind 0 section with the command, then kind 1 sections of documents.
