@@ -49,7 +49,7 @@ namespace Mongod
                         if (opCode == 2004)
                         {
                             // OP_QUERY: collection name, skip and return count, then the command.
-                            CString(body);
+                            PreskociCString(body);
                             body.ReadInt64();
                             Odgovori(writer, requestId, 1, Izvrsi(Dokument(body), null));
                             continue;
@@ -65,7 +65,7 @@ namespace Mongod
                                 continue;
                             }
                             long end = body.BaseStream.Position + body.ReadInt32();
-                            CString(body);
+                            PreskociCString(body);
                             while (body.BaseStream.Position < end)
                             {
                                 documents.Add(Dokument(body));
@@ -81,14 +81,11 @@ namespace Mongod
             }
         }
 
-        private static string CString(BinaryReader reader)
+        private static void PreskociCString(BinaryReader reader)
         {
-            var bytes = new List<byte>();
-            for (byte b = reader.ReadByte(); b != 0; b = reader.ReadByte())
+            while (reader.ReadByte() != 0)
             {
-                bytes.Add(b);
             }
-            return System.Text.Encoding.UTF8.GetString(bytes.ToArray());
         }
 
         private static BsonDocument Dokument(BinaryReader reader)
