@@ -271,7 +271,7 @@ namespace Projekt_RNB_LanraLia
             // returns the document as it was before the update. If no customer is named "Dido
             // d.o.o", for example on a second run after the rename, nothing is changed and the
             // result is null.
-            var filterkupci = Kupo.FindOneAndUpdate(x => x.NazivFirme == "Dido d.o.o", Update_Kupci);
+            var stariKupac = Kupo.FindOneAndUpdate(x => x.NazivFirme == "Dido d.o.o", Update_Kupci);
 
             var Update_Proizvodi = Builders<Proizvodi>.Update
                 .Set(x => x.NazivProizvoda, "Mušula")
@@ -279,7 +279,7 @@ namespace Projekt_RNB_LanraLia
 
             // After this rename no product is called "Dagnje" any more, so running the program
             // again updates nothing here.
-            var filterProizvodi = Proi.FindOneAndUpdate(x => x.NazivProizvoda == "Dagnje", Update_Proizvodi);
+            var stariProizvod = Proi.FindOneAndUpdate(x => x.NazivProizvoda == "Dagnje", Update_Proizvodi);
 
             var Update_Zaposlenik = Builders<RadnaSnaga>.Update
                 .Set(x => x.Ime, "Luka")
@@ -287,7 +287,7 @@ namespace Projekt_RNB_LanraLia
 
             // Renames only one employee named "Ivica". On a later run there may be no such name
             // left, and the update then does nothing.
-            var filterZap = radSna.FindOneAndUpdate(x => x.Ime == "Ivica", Update_Zaposlenik);
+            var stariZaposlenik = radSna.FindOneAndUpdate(x => x.Ime == "Ivica", Update_Zaposlenik);
 
             //READ
             var Trazi_kupca = Kupo.Find(x => (x.NazivFirme == "Ostreum j.d.o.o")||(x.Mjesto== "Janjina")).ForEachAsync(x => Console.WriteLine("Pronašao sam:{0} {1} {2}"
